@@ -1,0 +1,157 @@
+using System;
+using Upload;
+using System.IO;
+using System.Drawing;
+
+namespace Upload
+{
+	//-- Photo File Item
+	public partial class PhotoFile : IDisposable
+	{
+		private FileInfo _finfo;						// fileinfo object
+		private String _path;							// full name
+		private String _tmp;							// rotated photo file (if auto-rotation is applied)
+		private Image _tn;								// preview thumbnail
+		private Exception _error;						// load error
+
+		/// <summary>
+		/// Picks a free name for the prepared copy in tmpdir, always with a ".jpg" extension. If
+		/// "a.jpg" exists it tries "a$1.jpg", then "a$2.jpg", and so on.
+		/// </summary>
+		private String MakeTmpFileName(DirectoryInfo tmpdir)
+		{
+			String name = null;							// filename in temporary directory
+			String tmpname = null;						// rotated image file
+			String path = null;							// full path in temporary directory
+			int seq;
+
+			name = Path.GetFileNameWithoutExtension(_path);
+			tmpname = name+".jpg";
+			seq = 1;
+			for(;;seq++) {
+				path = Path.Combine(tmpdir.FullName, tmpname);
+				// Only checks existence; another file created between this test and its use is not
+				// prevented.
+				if(!System.IO.File.Exists(path)) {
+					return path;
+				}
+				tmpname = name + String.Format("${0}",seq) + ".jpg";
+			}
+		}
+
+		//-- Constructor
+		public PhotoFile(String src)
+		{
+			// FullName resolves a relative src against the current directory at construction time.
+			_finfo = new FileInfo(src);
+			_path = _finfo.FullName;
+		}
+
+		//-- Public Services
+
+		// Test if file is in JPEG format
+		public static bool Avail(String fileName)
+		{
+			BinaryReader i = null;
+			FileInfo info = null;
+
+			info = new System.IO.FileInfo(fileName);
+			// The extension test is case-insensitive but accepts only ".jpg", not ".jpeg".
+			if(info.Exists && info.Extension.ToLower()==".jpg") {
+				i = new BinaryReader(info.OpenRead());
+				try {
+					// Requires the two-byte JPEG start-of-image marker. A one-byte file makes the
+					// second read throw rather than return false.
+					return (i.ReadByte()==0xFF && i.ReadByte()==0xD8);
+				}
+				finally {
+					i.Close();
+				}
+			}
+			return false;
+		}
+
+
+		//-- Public Properties
+
+		// File Status
+		public FileInfo File
+		{
+			get
+			{
+				return _finfo;
+			}
+		}
+		// File Path Name
+		public String FileName
+		{
+			get
+			{
+				return _path;
+			}
+		}
+		// Thumbnail
+		public Image Thumbnail
+		{
+			get
+			{
+				return _tn;
+			}
+			set
+			{
+				_tn = value;
+			}
+		}
+		// Error
+		public Exception Error
+		{
+			get
+			{
+				return _error;
+			}
+			set
+			{
+				_error = value;
+			}
+		}
+
+
+		//-- Finalize
+		~PhotoFile()
+		{
+			// Finalizer path: _Done runs here too, so it must not touch other managed objects that
+			// may already be finalized.
+			Dispose(false);
+		}
+		// Real Dispose
+		private void dispose()
+		{
+			_Done();
+		}
+		// Explicit Dispose called by application code
+		// Clean everything, also managedresources
+		protected virtual void Dispose(bool disposing)
+		{
+			if(disposing)
+				// destructor was called explicitly
+				// release everything that won't be used anymore
+				dispose();
+			else {
+				// this method hasn't been called by the user's code.
+				// That mean the garbage collectore is active and it was
+				// called by it.
+				// release only unmanaged resources held by this object!
+				_Done();
+			}
+		}
+		// Explicit Dispose called by application code
+		public void Dispose()
+		{
+			// Both paths end in _Done; the flag only selects the comment-level distinction.
+			Dispose(true);
+			// Yes, we have done it!
+			// Tell the garbage collector not to invoke the destructor
+			GC.SuppressFinalize(this);
+		}
+	}
+}
