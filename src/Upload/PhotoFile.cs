@@ -2,6 +2,7 @@ using System;
 using Upload;
 using System.IO;
 using System.Drawing;
+using System.Drawing.Imaging;
 
 namespace Upload
 {
@@ -13,6 +14,14 @@ namespace Upload
 		private String _tmp;							// rotated photo file (if auto-rotation is applied)
 		private Image _tn;								// preview thumbnail
 		private Exception _error;						// load error
+
+		private const int THUMBNAIL = 120;				// longer side of the thumbnail
+		private const int ORIENTATION = 0x0112;			// EXIF orientation tag
+		// Turns a photo upright, indexed by its EXIF orientation (1 to 8)
+		private static readonly RotateFlipType[] _upright = {
+			RotateFlipType.RotateNoneFlipNone, RotateFlipType.RotateNoneFlipNone, RotateFlipType.RotateNoneFlipX,
+			RotateFlipType.Rotate180FlipNone, RotateFlipType.RotateNoneFlipY, RotateFlipType.Rotate90FlipX,
+			RotateFlipType.Rotate90FlipNone, RotateFlipType.Rotate270FlipX, RotateFlipType.Rotate270FlipNone };
 
 		/// <summary>
 		/// Picks a free name for the prepared copy in tmpdir, always with a ".jpg" extension. If
@@ -37,6 +46,14 @@ namespace Upload
 				}
 				tmpname = name + String.Format("${0}",seq) + ".jpg";
 			}
+		}
+
+		// Copy of image scaled so that its longer side is at most limit
+		private static Bitmap Scaled(Image image, int limit)
+		{
+			double scale = Math.Min(1.0, (double)limit / Math.Max(image.Width, image.Height));
+
+			return new Bitmap(image, Math.Max(1, (int)(image.Width * scale)), Math.Max(1, (int)(image.Height * scale)));
 		}
 
 		//-- Constructor
@@ -72,6 +89,35 @@ namespace Upload
 		}
 
 
+		// Make the thumbnail and the upload copy; a failure is kept in Error
+		public void Prepare(DirectoryInfo tmpdir, int limit, bool rotate)
+		{
+			Image image = null;
+			Bitmap copy = null;
+			int orientation;
+
+			try {
+				image = Image.FromFile(_path);
+				if(rotate && Array.IndexOf(image.PropertyIdList, ORIENTATION) >= 0) {
+					orientation = BitConverter.ToUInt16(image.GetPropertyItem(ORIENTATION).Value, 0);
+					if(orientation < _upright.Length)
+						image.RotateFlip(_upright[orientation]);
+				}
+				copy = Scaled(image, limit);
+				_tmp = MakeTmpFileName(tmpdir);
+				copy.Save(_tmp, ImageFormat.Jpeg);
+				_tn = Scaled(image, THUMBNAIL);
+			}
+			catch(Exception e) {
+				_error = e;
+			}
+			finally {
+				if(copy != null) copy.Dispose();
+				if(image != null) image.Dispose();
+			}
+		}
+
+
 		//-- Public Properties
 
 		// File Status
@@ -88,6 +134,14 @@ namespace Upload
 			get
 			{
 				return _path;
+			}
+		}
+		// Prepared copy to upload
+		public String TmpFileName
+		{
+			get
+			{
+				return _tmp;
 			}
 		}
 		// Thumbnail
@@ -122,6 +176,18 @@ namespace Upload
 			// Finalizer path: _Done runs here too, so it must not touch other managed objects that
 			// may already be finalized.
 			Dispose(false);
+		}
+		//--
+		private void _Done()
+		{
+			if(_tn != null) {
+				_tn.Dispose();
+				_tn = null;
+			}
+			if(_tmp != null) {
+				System.IO.File.Delete(_tmp);
+				_tmp = null;
+			}
 		}
 		// Real Dispose
 		private void dispose()

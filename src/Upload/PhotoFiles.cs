@@ -52,6 +52,21 @@ namespace Upload
 			}
 		}
 
+		//-- Worker thread: prepares the photos in order
+		private void Execute()
+		{
+			for(int i = 0; i < this.Count; i++) {
+				this[i].Prepare(_tmpdir, _limit, _rotate);
+				Monitor.Enter(this);
+				try {
+					_done++;
+					_wait.Set();
+				} finally {
+					Monitor.Exit(this);
+				}
+			}
+		}
+
 		//-- Public Services
 
 		public PhotoFile Safe(int index)

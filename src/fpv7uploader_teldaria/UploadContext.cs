@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 using Upload;
 using System.IO;
@@ -97,6 +98,25 @@ namespace fpv7uploader_teldaria
 			_Done();
 		}
 		//--
+		private void _Done()
+		{
+			// The worker is joined before the photos delete their copies from the temporary folder.
+			if(_photos != null) {
+				_photos.Dispose();
+				foreach(PhotoFile photo in _photos)
+					photo.Dispose();
+				_photos = null;
+			}
+			if(_session != null) {
+				_session.Dispose();
+				_session = null;
+			}
+			if(_tmpdir != null) {
+				_tmpdir.Delete(true);
+				_tmpdir = null;
+			}
+		}
+		//--
 		protected override void Dispose(bool disposing)
 		{
 			if(disposing)
@@ -166,6 +186,49 @@ namespace fpv7uploader_teldaria
 
 
 		//-- Public Services
+
+		// Run by the splash screen's worker
+		public bool Prepare(BackgroundWorker worker)
+		{
+			String[] account = null;
+
+			_tmpdir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+			_photos = new PhotoFiles(_tmpdir);
+			// Files that are not JPEG photos are left out.
+			foreach(String arg in _args) {
+				if(PhotoFile.Avail(arg))
+					_photos.Add(new PhotoFile(arg));
+			}
+			if(_photos.Count == 0)
+				Error.By("ErrMsg_NoPhoto");
+
+			// A refused remembered account leaves no session, so the sign-in form opens with it.
+			if(_autoLogin) {
+				account = Program.GetArgs();
+				_session = Session.with(_service, account[0], account[1]);
+			}
+			return true;
+		}
+
+		// Run by the progress form's worker; false when the user stopped it
+		public bool Upload(BackgroundWorker worker)
+		{
+			PhotoFile photo = null;
+
+			for(int i = 0; i < _photos.Count; i++) {
+				if(worker.CancellationPending)
+					return false;
+				photo = _photos.Safe(i);
+				// The progress form shows the photo whose index is the user state.
+				worker.ReportProgress(((i + 1) * 100) / _photos.Count, i);
+				// A photo that could not be prepared is skipped only when the user agrees.
+				if(photo.Error != null)
+					Confirm("ConfirmMsg_PhotoError");
+				else
+					_session.UploadImage(_uploadAlbum.ID, photo.File.Name, new FileInfo(photo.TmpFileName));
+			}
+			return true;
+		}
 		
 		public void Prepare(String album, int limit)
 		{
@@ -240,6 +303,16 @@ namespace fpv7uploader_teldaria
 
 
 		//-- Class Methods
+
+		public static String Localized(String id)
+		{
+			return Resources.ResourceManager.GetString(id);
+		}
+
+		public static String Property(String id)
+		{
+			return (String)Settings.Default[id];
+		}
 		
 		public static String Localized(String id, object arg1, object arg2, object arg3)
 		{

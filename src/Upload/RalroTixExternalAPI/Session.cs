@@ -54,7 +54,7 @@ namespace Upload.RalroTixExternalAPI
 
         private void DisposeManaged()
         {
-            kg();
+            ReleaseToken();
         }
 
         public Album[] GetAlbums()
@@ -181,7 +181,7 @@ namespace Upload.RalroTixExternalAPI
             }
             else
             {
-                kg();
+                ReleaseToken();
             }
         }
         public void Dispose()
