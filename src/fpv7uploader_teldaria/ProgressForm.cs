@@ -180,11 +180,16 @@ namespace fpv7uploader_teldaria {
     }
 
     private void Job_Completed(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {
-      // A worker failure is rethrown on the UI thread, so Done is never called and the form stays
-      // open.
-      if (e.Error != null) throw e.Error;
-      _context.Done(e.Cancelled);
-      Close();
+      // A worker failure is handed to Context_ThreadException, which reports it and exits, so Done
+      // is never called; Mono drops what a completion handler throws, so it is not left to propagate.
+      try {
+        if (e.Error != null) throw e.Error;
+        _context.Done(e.Cancelled);
+        Close();
+      }
+      catch (Exception error) {
+        Application.OnThreadException(error);
+      }
     }
   }
 }

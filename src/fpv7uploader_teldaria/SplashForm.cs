@@ -117,11 +117,16 @@ namespace fpv7uploader_teldaria
 
 		private void Job_Completed(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// Rethrown on the UI thread so Context_ThreadException reports it and exits.
-			if(e.Error!=null)
-				throw e.Error;
-			// Closing triggers Form_Closed, which chooses the next form.
-			Close();
+			// Handed to Context_ThreadException, which reports it and exits; Mono drops what a
+			// completion handler throws, so it is not left to propagate.
+			try {
+				if(e.Error!=null)
+					throw e.Error;
+				// Closing triggers Form_Closed, which chooses the next form.
+				Close();
+			} catch(Exception error) {
+				Application.OnThreadException(error);
+			}
 		}
 
 		private System.ComponentModel.BackgroundWorker Job;
