@@ -1,0 +1,27 @@
+using Upload.RalroTixExternalAPI;
+using Xunit;
+
+namespace fpv7uploader_teldaria.Tests {
+  public class ProgramTests {
+    [Fact]
+    public void RemembersAndForgetsTheAccount() {
+      Program.SetArgs(new string[] { "anna@example.org", "pass\nword" });
+      Assert.Equal(new string[] { "anna@example.org", "pass\nword" }, Program.GetArgs());
+      Assert.DoesNotContain("anna", Properties.Settings.Default.Account);
+      Program.SetArgs(null);
+      Assert.Null(Program.GetArgs());
+    }
+
+    [Fact]
+    public void ReadsTheAnswerOrItsError() {
+      Assert.Equal(7, Module1.ka(Answer("<createAlbum><aid>7</aid></createAlbum>"), "createAlbum", "aid"));
+      Assert.Equal("No such album", Assert.Throws<Error>(() => Module1.ka(Answer("<uploadImage><error_message>No such album</error_message></uploadImage>"), "uploadImage", "pid")).Message);
+      Assert.Equal("", Assert.Throws<Error>(() => Module1.ka(Answer("<uploadImage></uploadImage>"), "uploadImage", "pid")).Message);
+      Assert.Throws<Error>(() => Module1.ka(Answer("<getToken><pid>1</pid></getToken>"), "uploadImage", "pid"));
+    }
+
+    private static System.IO.Stream Answer(string xml) {
+      return new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml));
+    }
+  }
+}
