@@ -21,7 +21,6 @@ namespace fpv7uploader_teldaria
 			service.URL = Settings.Default.URL;
 			service.WebPage = Settings.Default.WebPage;
 			service.Keys = HttpUtility.ParseQueryString(Settings.Default.Keys);
-			Application.EnableVisualStyles();
 			// A remembered account signs in while the splash screen is up.
 			context = new UploadContext(service, args, GetArgs() != null);
 			try {
