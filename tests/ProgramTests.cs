@@ -8,6 +8,10 @@ namespace fpv7uploader_teldaria.Tests {
       Program.SetArgs(new string[] { "anna@example.org", "pass\nword" });
       Assert.Equal(new string[] { "anna@example.org", "pass\nword" }, Program.GetArgs());
       Assert.DoesNotContain("anna", Properties.Settings.Default.Account);
+      // Sealed with the user's own key, not only with the one in the code
+      string saved = Properties.Settings.Default.Account;
+      Program.SetArgs(new string[] { "anna@example.org", "pass\nword" });
+      Assert.NotEqual(saved, Properties.Settings.Default.Account);
       Program.SetArgs(null);
       Assert.Null(Program.GetArgs());
     }

@@ -29,7 +29,8 @@ internal class Crypto {
             cryptoStream.Close();
             byte[] value = memoryStream.ToArray();
             memoryStream.Close();
-            string result2 = Convert.ToBase64String(value);
+            // Sealed with a key of the user's own (DPAPI), so KEY alone can't open it.
+            string result2 = Convert.ToBase64String(ProtectedData.Protect(value, null, DataProtectionScope.CurrentUser));
             result = result2;
           } finally {
             if (cryptoStream2 != null) {
@@ -68,6 +69,11 @@ internal class Crypto {
             cryptoStream = cryptoStream2;
             char[] chars = str.ToCharArray();
             bytes = Convert.FromBase64CharArray(chars, 0, chars.Length);
+            try {
+              bytes = ProtectedData.Unprotect(bytes, null, DataProtectionScope.CurrentUser);
+            } catch (CryptographicException) {
+              // A value saved before it was sealed with the user's key
+            }
             cryptoStream.Write(bytes, 0, bytes.Length);
             cryptoStream.Close();
             array = memoryStream.ToArray();
