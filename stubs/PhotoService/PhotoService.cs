@@ -171,11 +171,11 @@ namespace Stubs
 			return String.Format("<{0}><{1}>{2}</{1}></{0}>", function, tag, SecurityElement.Escape(text));
 		}
 
-		// Lower-case hex MD5, as the program sends the password
+		// Lower-case hex MD5 of the UTF-8 password, as the program sends it
 		private static String Md5(String password)
 		{
 			using(MD5 h = MD5.Create())
-				return BitConverter.ToString(h.ComputeHash(Encoding.ASCII.GetBytes(password))).ToLower().Replace("-", "");
+				return BitConverter.ToString(h.ComputeHash(Encoding.UTF8.GetBytes(password))).ToLower().Replace("-", "");
 		}
 	}
 }

@@ -35,7 +35,7 @@ namespace Upload.RalroTixExternalAPI
             args.Add("customer_email", email);
             using (h = new MD5CryptoServiceProvider())
             {
-                passHash = h.ComputeHash(Encoding.ASCII.GetBytes(passwd));
+                passHash = h.ComputeHash(Encoding.UTF8.GetBytes(passwd));
                 args.Add("customer_password", BitConverter.ToString(passHash).ToLower().Replace("-", ""));
                 using (getReader = new StreamReader(host.Request(args)))
                 {
