@@ -77,9 +77,8 @@ namespace Upload
 			if(info.Exists && info.Extension.ToLower()==".jpg") {
 				i = new BinaryReader(info.OpenRead());
 				try {
-					// Requires the two-byte JPEG start-of-image marker. A one-byte file makes the
-					// second read throw rather than return false.
-					return (i.ReadByte()==0xFF && i.ReadByte()==0xD8);
+					// Requires the two-byte JPEG start-of-image marker; a shorter file is not JPEG.
+					return (info.Length >= 2 && i.ReadByte()==0xFF && i.ReadByte()==0xD8);
 				}
 				finally {
 					i.Close();
