@@ -18,10 +18,10 @@ namespace fpv7uploader_teldaria.Tests {
 
     [Fact]
     public void ReadsTheAnswerOrItsError() {
-      Assert.Equal(7, Module1.ka(Answer("<createAlbum><aid>7</aid></createAlbum>"), "createAlbum", "aid"));
-      Assert.Equal("No such album", Assert.Throws<Error>(() => Module1.ka(Answer("<uploadImage><error_message>No such album</error_message></uploadImage>"), "uploadImage", "pid")).Message);
-      Assert.Equal("", Assert.Throws<Error>(() => Module1.ka(Answer("<uploadImage></uploadImage>"), "uploadImage", "pid")).Message);
-      Assert.Throws<Error>(() => Module1.ka(Answer("<getToken><pid>1</pid></getToken>"), "uploadImage", "pid"));
+      Assert.Equal(7, Reply.ReadInt(Answer("<createAlbum><aid>7</aid></createAlbum>"), "createAlbum", "aid"));
+      Assert.Equal("No such album", Assert.Throws<Error>(() => Reply.ReadInt(Answer("<uploadImage><error_message>No such album</error_message></uploadImage>"), "uploadImage", "pid")).Message);
+      Assert.Equal("", Assert.Throws<Error>(() => Reply.ReadInt(Answer("<uploadImage></uploadImage>"), "uploadImage", "pid")).Message);
+      Assert.Throws<Error>(() => Reply.ReadInt(Answer("<getToken><pid>1</pid></getToken>"), "uploadImage", "pid"));
     }
 
     private static System.IO.Stream Answer(string xml) {

@@ -136,7 +136,7 @@ namespace Upload.RalroTixExternalAPI
             args.Add("album_name", name);
             album = new Album();
             album.Name = name;
-            album.ID = Module1.ka(_host.Request(args), "createAlbum", "aid");
+            album.ID = Reply.ReadInt(_host.Request(args), "createAlbum", "aid");
             return album;
         }
 
@@ -148,7 +148,7 @@ namespace Upload.RalroTixExternalAPI
             args.Add("function", "uploadImage");
             args.Add("album_id", albumID.ToString());
             args.Add("file_name", filename);
-            return Module1.ka(_host.Request(args, "image", image), "uploadImage", "pid");
+            return Reply.ReadInt(_host.Request(args, "image", image), "uploadImage", "pid");
         }
 
         public void OpenAlbum(int albumID)
