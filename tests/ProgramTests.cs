@@ -5,15 +5,15 @@ namespace fpv7uploader_teldaria.Tests {
   public class ProgramTests {
     [Fact]
     public void RemembersAndForgetsTheAccount() {
-      Program.SetArgs(new string[] { "anna@example.org", "pass\nword" });
-      Assert.Equal(new string[] { "anna@example.org", "pass\nword" }, Program.GetArgs());
+      Program.SetAccount(new string[] { "anna@example.org", "pass\nword" });
+      Assert.Equal(new string[] { "anna@example.org", "pass\nword" }, Program.GetAccount());
       Assert.DoesNotContain("anna", Properties.Settings.Default.Account);
       // Sealed with the user's own key, not only with the one in the code
       string saved = Properties.Settings.Default.Account;
-      Program.SetArgs(new string[] { "anna@example.org", "pass\nword" });
+      Program.SetAccount(new string[] { "anna@example.org", "pass\nword" });
       Assert.NotEqual(saved, Properties.Settings.Default.Account);
-      Program.SetArgs(null);
-      Assert.Null(Program.GetArgs());
+      Program.SetAccount(null);
+      Assert.Null(Program.GetAccount());
     }
 
     [Fact]

@@ -130,12 +130,12 @@ namespace fpv7uploader_teldaria.Tests {
     [Fact]
     public void SplashSignsInWithTheRememberedAccountAndNeedsAPhoto() {
       string photo = Photos.Jpeg(_stand.Originals, "one.jpg", 200, 100);
-      Program.SetArgs(new string[] { "anna@example.org", "secret" });
+      Program.SetAccount(new string[] { "anna@example.org", "secret" });
       using (UploadContext context = new UploadContext(_stand.Service, new string[] { photo }, true)) {
         context.Prepare(new BackgroundWorker());
         Assert.NotEmpty(context.Albums);
       }
-      Program.SetArgs(null);
+      Program.SetAccount(null);
       using (UploadContext context = new UploadContext(_stand.Service, new string[] { Path.Combine(_stand.Originals, "none.jpg") }, false)) {
         Assert.Throws<UploadContext.Error>(() => context.Prepare(new BackgroundWorker()));
       }

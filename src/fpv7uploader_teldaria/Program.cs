@@ -22,7 +22,7 @@ namespace fpv7uploader_teldaria
 			service.WebPage = Settings.Default.WebPage;
 			service.Keys = HttpUtility.ParseQueryString(Settings.Default.Keys);
 			// A remembered account signs in while the splash screen is up.
-			context = new UploadContext(service, args, GetArgs() != null);
+			context = new UploadContext(service, args, GetAccount() != null);
 			try {
 				Application.Run(context);
 			} finally {
@@ -33,7 +33,7 @@ namespace fpv7uploader_teldaria
 		//-- Remembered account
 
 		// { email, password }, or null when none is remembered
-		public static String[] GetArgs()
+		public static String[] GetAccount()
 		{
 			String account = Crypto.Decrypt(Settings.Default.Account);
 
@@ -41,9 +41,9 @@ namespace fpv7uploader_teldaria
 		}
 
 		// Kept encrypted in the user's settings until the next start; null forgets it
-		public static void SetArgs(String[] args)
+		public static void SetAccount(String[] account)
 		{
-			Settings.Default.Account = (args == null) ? String.Empty : Crypto.Encrypt(String.Join("\n", args));
+			Settings.Default.Account = (account == null) ? String.Empty : Crypto.Encrypt(String.Join("\n", account));
 			Settings.Default.Save();
 		}
 	}

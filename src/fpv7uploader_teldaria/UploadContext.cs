@@ -151,7 +151,7 @@ namespace fpv7uploader_teldaria
 				if(_session != null)
 					MainForm = new AlbumForm(this);
 				else
-					MainForm = new SigninForm(this, Program.GetArgs());
+					MainForm = new SigninForm(this, Program.GetAccount());
 			} else if(sender as SigninForm != null) {
 				if(_session != null)
 					MainForm = new AlbumForm(this);
@@ -204,7 +204,7 @@ namespace fpv7uploader_teldaria
 
 			// A refused remembered account leaves no session, so the sign-in form opens with it.
 			if(_autoLogin) {
-				account = Program.GetArgs();
+				account = Program.GetAccount();
 				_session = Session.with(_service, account[0], account[1]);
 			}
 			return true;
@@ -245,15 +245,15 @@ namespace fpv7uploader_teldaria
 						
 		public bool Login(String user, String passwd, bool remember)
 		{
-			String[] args = null;
+			String[] account = null;
 
 			_session = Session.with(_service, user, passwd);
 
 			if(_session != null) {
-				args = new String[] { user, passwd };
+				account = new String[] { user, passwd };
 				// Credentials are saved only when remember is set; otherwise any stored ones are
 				// cleared with null.
-				Program.SetArgs(remember ? args : null);
+				Program.SetAccount(remember ? account : null);
 					
 			} else
 				Error.Show("ErrMsg_LoginError");
