@@ -24,26 +24,22 @@ namespace Upload.RalroTixExternalAPI
 
         public static Session with(Service host, string email, string passwd)
         {
-            NameValueCollection args = null;
-            MD5CryptoServiceProvider h = null;
-            StreamReader getReader = default(StreamReader);
-            string read1;
+            NameValueCollection args = new NameValueCollection();
             byte[] passHash = null;
-            read1 = null;
-            args = new NameValueCollection();            
+            string token = null;
             args.Add("function", "getToken");
             args.Add("customer_email", email);
-            using (h = new MD5CryptoServiceProvider())
+            using (MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider())
             {
-                passHash = h.ComputeHash(Encoding.UTF8.GetBytes(passwd));
+                passHash = md5.ComputeHash(Encoding.UTF8.GetBytes(passwd));
                 args.Add("customer_password", BitConverter.ToString(passHash).ToLower().Replace("-", ""));
-                using (getReader = new StreamReader(host.Request(args)))
+                using (StreamReader reader = new StreamReader(host.Request(args)))
                 {
-                    read1 = getReader.ReadToEnd();
+                    token = reader.ReadToEnd();
                 }
-                if (!string.IsNullOrEmpty(read1))
+                if (!string.IsNullOrEmpty(token))
                 {
-                    return new Session(host, read1);
+                    return new Session(host, token);
                 }
                 else
                 {
@@ -59,52 +55,47 @@ namespace Upload.RalroTixExternalAPI
 
         public Album[] GetAlbums()
         {
-            XmlTextReader m_reader;
-            Hashtable map;
-            Album album;
-            NameValueCollection args = null;
-            m_reader = null;
+            Hashtable map = null;
+            Album album = null;
+            NameValueCollection args = new NameValueCollection();
             List<Album> list = null;
-            map = null;
-            string n = null;
-            album = null;
-            args = new NameValueCollection();            
+            string name = null;
             args.Add("token", _token);
             args.Add("function", "getAlbums");
-            using (m_reader = new XmlTextReader(_host.Request(args)))
+            using (XmlTextReader reader = new XmlTextReader(_host.Request(args)))
             {
                 list = new List<Album>();
-                while (m_reader.Read() && (m_reader.NodeType != XmlNodeType.Element))
+                while (reader.Read() && (reader.NodeType != XmlNodeType.Element))
                 {
                 }
-                if (m_reader.Name != "getAlbums")
+                if (reader.Name != "getAlbums")
                 {
                     throw new Error();
                 }
-                m_reader.Read();
-                while (m_reader.NodeType != XmlNodeType.EndElement)
+                reader.Read();
+                while (reader.NodeType != XmlNodeType.EndElement)
                 {
-                    if (m_reader.NodeType != XmlNodeType.Element)
+                    if (reader.NodeType != XmlNodeType.Element)
                     {
-                        m_reader.Skip();                          
+                        reader.Skip();                          
                         continue;
                     }
-                    if (m_reader.Name == "error_message")
+                    if (reader.Name == "error_message")
                     {
-                        throw new Error(m_reader.ReadString());
+                        throw new Error(reader.ReadString());
                     }
-                    if (m_reader.Name == "album")
+                    if (reader.Name == "album")
                     {
                         map = new Hashtable();
-                        while (m_reader.Read() && (m_reader.NodeType != XmlNodeType.EndElement))
+                        while (reader.Read() && (reader.NodeType != XmlNodeType.EndElement))
                         {
-                            if (m_reader.NodeType != XmlNodeType.Element)
+                            if (reader.NodeType != XmlNodeType.Element)
                             {
                                 continue;
                             }
-                            n = m_reader.Name;
-                            map[n] = m_reader.ReadString();
-                            if (m_reader.NodeType != XmlNodeType.EndElement)
+                            name = reader.Name;
+                            map[name] = reader.ReadString();
+                            if (reader.NodeType != XmlNodeType.EndElement)
                             {
                                 throw new Error();
                             }
@@ -120,7 +111,7 @@ namespace Upload.RalroTixExternalAPI
                         album.Photos = int.Parse(map["photo_count"] as string);
                         list.Add(album);
                     }
-                    m_reader.Skip();
+                    reader.Skip();
                 }
                 return list.ToArray();
             }
@@ -128,9 +119,8 @@ namespace Upload.RalroTixExternalAPI
 
         public Album CreateAlbum(string name)
         {
-            NameValueCollection args = null;
+            NameValueCollection args = new NameValueCollection();
             Album album = null;
-            args = new NameValueCollection();                  
             args.Add("token", _token);
             args.Add("function", "createAlbum");
             args.Add("album_name", name);
@@ -142,8 +132,7 @@ namespace Upload.RalroTixExternalAPI
 
         public int UploadImage(int albumID, string filename, FileInfo image)
         {
-            NameValueCollection args = null;
-            args = new NameValueCollection();            
+            NameValueCollection args = new NameValueCollection();
             args.Add("token", _token);
             args.Add("function", "uploadImage");
             args.Add("album_id", albumID.ToString());
@@ -153,8 +142,7 @@ namespace Upload.RalroTixExternalAPI
 
         public void OpenAlbum(int albumID)
         {
-            NameValueCollection args = null;
-            args = new NameValueCollection();            
+            NameValueCollection args = new NameValueCollection();
             args.Add("wtoken", _token);
             args.Add("album", albumID.ToString());
             Process.Start(Service.Url(_host.WebPage, args));
@@ -173,9 +161,9 @@ namespace Upload.RalroTixExternalAPI
                 return _host;
             }
         }
-        protected virtual void Dispose(bool a)
+        protected virtual void Dispose(bool disposing)
         {
-            if (a)
+            if (disposing)
             {
                 DisposeManaged();
             }
