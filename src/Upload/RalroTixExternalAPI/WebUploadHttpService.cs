@@ -26,16 +26,16 @@ namespace Upload.RalroTixExternalAPI
 		// Compose service url from URL string and query parameters
 		public static string Url(string url, NameValueCollection q)
 		{
-			IEnumerator i = null;
+			IEnumerator keys = null;
 			String k = null;
 			String d = null;
 
 			// The first parameter is joined with "?" unless the url already carries a query, in
 			// which case it continues with "&".
 			d = (url.Contains("?")?"&":"?");
-			i = q.Keys.GetEnumerator();
-			while(i.MoveNext()) {
-				k = (String)i.Current;
+			keys = q.Keys.GetEnumerator();
+			while(keys.MoveNext()) {
+				k = (String)keys.Current;
 				// Values are percent-escaped; keys are appended as they are. A null value fails
 				// here.
 				url += d+k+"="+Uri.EscapeDataString(q[k]);
@@ -49,8 +49,8 @@ namespace Upload.RalroTixExternalAPI
 		{
 			NameValueCollection r = null;
 			String data = null;
-			BinaryReader i = null;
-			byte[] mm = null;
+			BinaryReader reader = null;
+			byte[] chunk = null;
 			WebClient c = null;
 
 			// The copy starts from Keys so every call carries the authentication parameters; args
@@ -58,17 +58,17 @@ namespace Upload.RalroTixExternalAPI
 			r = new NameValueCollection(Keys);
 			r.Add(args);
 			data = String.Empty;
-			i = new BinaryReader(image.OpenRead());
+			reader = new BinaryReader(image.OpenRead());
 			try {
 				// 0x7800 is 30720, a multiple of 3, so each chunk encodes to Base64 without
 				// padding and the joined pieces form one valid Base64 string.
-				while((mm = i.ReadBytes(0x7800)) != null) {
-					data += Convert.ToBase64String(mm, 0, mm.Length);
+				while((chunk = reader.ReadBytes(0x7800)) != null) {
+					data += Convert.ToBase64String(chunk, 0, chunk.Length);
 					// A short chunk marks end of file; an empty file leaves data empty.
-					if(mm.Length < 0x7800) break;
+					if(chunk.Length < 0x7800) break;
 				}
 			} finally {
-				i.Close();
+				reader.Close();
 			}
 			r.Add(name, data);
 			c = new WebClient();
