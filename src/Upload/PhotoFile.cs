@@ -69,19 +69,19 @@ namespace Upload
 		// Test if file is in JPEG format
 		public static bool Avail(String fileName)
 		{
-			BinaryReader i = null;
+			BinaryReader reader = null;
 			FileInfo info = null;
 
 			info = new System.IO.FileInfo(fileName);
 			// The extension test is case-insensitive but accepts only ".jpg", not ".jpeg".
 			if(info.Exists && info.Extension.ToLower()==".jpg") {
-				i = new BinaryReader(info.OpenRead());
+				reader = new BinaryReader(info.OpenRead());
 				try {
 					// Requires the two-byte JPEG start-of-image marker; a shorter file is not JPEG.
-					return (info.Length >= 2 && i.ReadByte()==0xFF && i.ReadByte()==0xD8);
+					return (info.Length >= 2 && reader.ReadByte()==0xFF && reader.ReadByte()==0xD8);
 				}
 				finally {
-					i.Close();
+					reader.Close();
 				}
 			}
 			return false;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.IO;
-using System.Reflection;
 using Upload;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
@@ -10,7 +9,6 @@ using System.Windows.Forms;
 namespace Upload
 {
 	//-- Photo File collection
-	[DefaultMemberAttribute("Item")]
 	public partial class PhotoFiles : List<PhotoFile>, IDisposable
 	{
 		private DirectoryInfo _tmpdir;
