@@ -10,7 +10,7 @@ namespace fpv7uploader_teldaria {
   /// </remarks>
   public class AlbumForm : Form {
     private UploadContext _context;
-    private Upload.RalroTixExternalAPI.Album[] _albums;
+    private Album[] _albums;
     private Label label1;
     private Label label2;
     private Label NumImages;
@@ -191,10 +191,9 @@ namespace fpv7uploader_teldaria {
       for (int index = 0; index < _albums.Length; index++) {
         AlbumName.Items.Add(_albums[index].Name);
       }
-      DateTime now = DateTime.Now;
       // Setting the text to a new default name leaves no item selected, so no existing album is
       // described at first.
-      AlbumName.Text = UploadContext.Localized("DEFAULT_NEW_ALBUM_NAME", now);
+      AlbumName.Text = UploadContext.Localized("DEFAULT_NEW_ALBUM_NAME", DateTime.Now);
     }
 
     private void Upload_Click(object sender, EventArgs e) {

@@ -140,10 +140,9 @@ namespace fpv7uploader_teldaria {
           format.Trimming = StringTrimming.EllipsisPath;
           format.Alignment = StringAlignment.Near;
           format.LineAlignment = StringAlignment.Center;
-          RectangleF clientRectAsRectangleF = control.ClientRectangle;
           // Draws the cached _pathname, not the label's Text, which stays empty, so the trimmed
           // path is the only text shown.
-          e.Graphics.DrawString(_pathname, control.Font, foregroundBrush, clientRectAsRectangleF, format);
+          e.Graphics.DrawString(_pathname, control.Font, foregroundBrush, control.ClientRectangle, format);
         }
       }
     }

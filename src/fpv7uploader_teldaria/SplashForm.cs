@@ -106,7 +106,7 @@ namespace fpv7uploader_teldaria
 			Job.RunWorkerAsync();
 		}
 
-		//-- Worker Event Hnadler
+		//-- Worker Event Handler
 
 		private void Job_DoWork(object sender, DoWorkEventArgs e)
 		{

@@ -40,7 +40,7 @@ namespace fpv7uploader_teldaria
 			static public void Show(Exception e)
 			{
 				// A user cancellation is silent; every other exception shows its message.
-				if(e as UserCancelled == null)
+				if(!(e is UserCancelled))
 					_show(e.Message);
 			}
 			static public void Show(String id)
@@ -50,11 +50,11 @@ namespace fpv7uploader_teldaria
 			/// <summary>
 			/// Always throws; callers use it as a one-line guard.
 			/// </summary>
-			static public void By(String id, object arg)
+			static public void Throw(String id, object arg)
 			{
 				throw new Error(id, arg);
 			}
-			static public void By(String id)
+			static public void Throw(String id)
 			{
 				throw new Error(id);
 			}
@@ -147,15 +147,15 @@ namespace fpv7uploader_teldaria
 			// session already exists, sign-in otherwise; sign-in leads to albums only after a
 			// login; albums lead to progress only once a target album was chosen. Any other
 			// outcome exits.
-			if(sender as SplashForm != null) {
+			if(sender is SplashForm) {
 				if(_session != null)
 					MainForm = new AlbumForm(this);
 				else
 					MainForm = new SigninForm(this, Program.GetAccount());
-			} else if(sender as SigninForm != null) {
+			} else if(sender is SigninForm) {
 				if(_session != null)
 					MainForm = new AlbumForm(this);
-			} else if(sender as AlbumForm != null) {
+			} else if(sender is AlbumForm) {
 				if(_uploadAlbum != null)
 					MainForm = new ProgressForm(this);
 			}
@@ -200,7 +200,7 @@ namespace fpv7uploader_teldaria
 					_photos.Add(new PhotoFile(arg));
 			}
 			if(_photos.Count == 0)
-				Error.By("ErrMsg_NoPhoto");
+				Error.Throw("ErrMsg_NoPhoto");
 
 			// A refused remembered account leaves no session, so the sign-in form opens with it.
 			if(_autoLogin) {
